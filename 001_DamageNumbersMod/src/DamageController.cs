@@ -16,6 +16,15 @@ public sealed class DamageController : MonoBehaviour
 
     private static DamageController _inst;
     public static bool VerboseLogging { get; private set; }
+
+    /// <summary>
+    /// Null flips verbose logging, a value sets it; the new state is reported on the console.
+    /// </summary>
+    public static void ToggleVerboseLogging(bool? enabled = null)
+    {
+        VerboseLogging = enabled ?? !VerboseLogging;
+        SdtdConsole.Instance.Output($"[DamageNumbers] Verbose logging {(VerboseLogging ? "ON" : "OFF")}.");
+    }
     public const float DefaultUniversalMergeWindow = 1.5f;
     public static float UniversalMergeWindow
     {
@@ -523,6 +532,7 @@ public sealed class DamageController : MonoBehaviour
         }
         // Purge runs after the handlers update, once per frame, only while a game is running.
         _corpseTracker.Purge();
+        _dpsCalculator.PurgeOldEntries();
         
         // La visibilité du HUD n'est plus gérée par la mort du joueur, seulement par l'inactivité
         if (!_wasInCombat) CheckVisibility();
