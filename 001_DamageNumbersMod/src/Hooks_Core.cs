@@ -92,23 +92,27 @@ internal static class Hook_DamageEntity
                 }
 
                 // Order matters: bleed is checked first, then explosive, fire, bow and shotgun,
-                // and a source that fits several types takes the first match.
-                if (damageType == EnumDamageTypes.Bleeding && DNSettings.ShowBleedDamage) // bleeding 
+                // and a source that fits several types takes the first match; a type switched
+                // off shows no number at all.
+                if (damageType == EnumDamageTypes.Bleeding) // bleeding 
                 {
-                    if (DNSettings.UseBleedAnimation) controller.CreateDrippingDamageNumber(spawnPosition, damageAmount, distanceToPlayer);
+                    if (!DNSettings.ShowBleedDamage) { }
+                    else if (DNSettings.UseBleedAnimation) controller.CreateDrippingDamageNumber(spawnPosition, damageAmount, distanceToPlayer);
                     else controller.CreateFloatingDamageNumber(spawnPosition, damageAmount, Color.red, distanceToPlayer);
                 }
-                else if (isExplosive && DNSettings.ShowExplosiveDamage)
+                else if (isExplosive)
                 {
-                    if (DNSettings.UseExplosiveAnimation)
+                    if (!DNSettings.ShowExplosiveDamage) { }
+                    else if (DNSettings.UseExplosiveAnimation)
                         controller.CreateExplosiveDamageNumber(spawnPosition, damageAmount, isHeadshot, distanceToPlayer);
                     else
                         // On passe la couleur simple à la version standard
                         controller.CreateFloatingDamageNumber(spawnPosition, damageAmount, isHeadshot ? Color.yellow : new Color(1f, 0.2f, 0f), distanceToPlayer);
                 }
-                else if (damageType == EnumDamageTypes.Heat && DNSettings.ShowFireDamage) // Brûlure
+                else if (damageType == EnumDamageTypes.Heat) // Brûlure
                 {
-                    if (DNSettings.UseFireAnimation) controller.CreateWispyDamageNumber(spawnPosition, damageAmount, distanceToPlayer);
+                    if (!DNSettings.ShowFireDamage) { }
+                    else if (DNSettings.UseFireAnimation) controller.CreateWispyDamageNumber(spawnPosition, damageAmount, distanceToPlayer);
                     else controller.CreateFloatingDamageNumber(spawnPosition, damageAmount, new Color(1f, 0.5f, 0f), distanceToPlayer);
                 }
                 else if (isBowOrCrossbow && DNSettings.ShowDefaultDamage)
