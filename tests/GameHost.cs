@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -35,4 +37,9 @@ static class Game
 
     /// <summary>What the last `screen` printed.</summary>
     public static string LastScreen(string output) => output.Substring(output.LastIndexOf("--- screen ---", StringComparison.Ordinal));
+
+    /// <summary>The HUD lines of the last `screen`, without their rich-text tags; empty when the HUD is hidden.</summary>
+    public static string[] Hud(string output) => LastScreen(output).Split('\n')
+        .SkipWhile(l => !l.StartsWith("HUD at")).Skip(1).TakeWhile(l => l.StartsWith("  "))
+        .Select(l => Regex.Replace(l, "<[^>]+>", "").Trim()).ToArray();
 }
