@@ -24,13 +24,13 @@ public sealed class ModApi : IModApi
     {
         var modControls = new DamageNumbersMod.Shared.ModControlEntry("Damage Numbers (DN)", "Displays detailed damage numbers and DPS.");
         modControls.Controls.Add(new DamageNumbersMod.Shared.ModControl {
-            ButtonText = "Verbose Logging", ConsoleCommand = "zmod_dn_log [on|off]", Description = "Toggles detailed logs in the console for debugging.",
+            ButtonText = "Verbose Logging", ConsoleCommand = "oblemex_dn_log [on|off]", Description = "Toggles detailed logs in the console for debugging.",
             GetStatusText = () => DamageController.VerboseLogging ? "ON" : "OFF", OnPress = (c) => DamageController.ToggleVerboseLogging()
         });
         // The reset position is an anchored offset of 400 right and 100 down from the HUD's
         // anchor; it does nothing if the HUD has no RectTransform yet.
         modControls.Controls.Add(new DamageNumbersMod.Shared.ModControl {
-            ButtonText = "Reset HUD Position", ConsoleCommand = "zmod_dn_box reset", Description = "Resets the damage display to its default location.",
+            ButtonText = "Reset HUD Position", ConsoleCommand = "oblemex_dn_box reset", Description = "Resets the damage display to its default location.",
             GetStatusText = () => "", OnPress = (c) => { 
                 var rt = DamageHUD.GetRectTransform();
                 if (rt != null) rt.anchoredPosition = new Vector2(400f, -100);
@@ -39,7 +39,7 @@ public sealed class ModApi : IModApi
         // This entry only shows the current window; pressing it changes nothing, so the value is
         // set through the console command.
         modControls.Controls.Add(new DamageNumbersMod.Shared.ModControl {
-            ButtonText = "Merge Window (All Weapons)", ConsoleCommand = "zmod_dn_smw <seconds>", Description = "Adjust time to group hits from any weapon.",
+            ButtonText = "Merge Window (All Weapons)", ConsoleCommand = "oblemex_dn_smw <seconds>", Description = "Adjust time to group hits from any weapon.",
             GetStatusText = () => $"{DamageController.UniversalMergeWindow:F2}s", OnPress = (c) => {}
         });
         // Listed for help text only; its press handler is empty as well.
