@@ -250,7 +250,7 @@ public sealed class GameHost
         if (controller.viewComponent != null && !controller.viewComponent.IsVisible) return false;
         bool printed = true;
         if (controller is XUiC_SimpleButton button) Console.WriteLine($"button {controller.viewComponent.ID}: {button.Text}");
-        else if (controller.viewComponent is XUiV_Label label) Console.WriteLine($"label {label.ID}: {label.Text}");
+        else if (controller.viewComponent is XUiV_Label label) Console.WriteLine($"label{(label.ID != null ? " " + label.ID : "")}: {label.Text}");
         else printed = false;
         foreach (var child in controller.Children) printed |= PrintMenu(child);
         return printed;
