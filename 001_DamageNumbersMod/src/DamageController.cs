@@ -25,6 +25,7 @@ public sealed class DamageController : MonoBehaviour
         VerboseLogging = enabled ?? !VerboseLogging;
         SdtdConsole.Instance.Output($"[DamageNumbers] Verbose logging {(VerboseLogging ? "ON" : "OFF")}.");
     }
+
     public const float DefaultUniversalMergeWindow = 1.5f;
     public static float UniversalMergeWindow
     {

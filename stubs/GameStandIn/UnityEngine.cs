@@ -16,13 +16,11 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             if (target is GameObject go) go.persistent = true;
-            else if (target is Component c) c.gameObject.persistent = true;
         }
 
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) go.destroyed = true;
-            else if (obj is Component c) c.gameObject.components.Remove(c);
         }
     }
 
