@@ -129,7 +129,7 @@ public class EntityPlayerLocal : EntityPlayer
 
 public class Progression
 {
-    internal const int ExpPerLevel = 100;
+    const int ExpPerLevel = 100;
     public EntityAlive parent;
     public int Level = 1;
     public int SkillPoints;
@@ -234,8 +234,8 @@ public static class Localization
 
 public enum EnumGamePrefs { CreativeMenuEnabled }
 
+/// <summary>The host plays a plain game: every game pref, the creative menu among them, is off.</summary>
 public static class GamePrefs
 {
-    internal static readonly Dictionary<EnumGamePrefs, bool> values = new Dictionary<EnumGamePrefs, bool>();
-    public static bool GetBool(EnumGamePrefs _eProperty) => values.TryGetValue(_eProperty, out var value) && value;
+    public static bool GetBool(EnumGamePrefs _eProperty) => false;
 }

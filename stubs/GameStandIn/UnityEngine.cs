@@ -136,12 +136,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
 
         // The engine gives a text mesh its renderer, so GetComponent<Renderer>() finds it.
-        internal override void OnAdded()
-        {
-            var renderer = (Renderer)Activator.CreateInstance(typeof(Renderer));
-            renderer.gameObject = gameObject;
-            gameObject.components.Add(renderer);
-        }
+        internal override void OnAdded() => gameObject.components.Add(new Renderer { gameObject = gameObject });
     }
 
     public sealed class Font : Object { }

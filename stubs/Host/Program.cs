@@ -115,7 +115,7 @@ public sealed class GameHost
             case "quitgame": QuitGame(); break;
             case "spawn": Spawn(int.Parse(args[0]), args.Length > 1 ? float.Parse(args[1]) : DefaultSpawnDistance); break;
             case "hit": Hit(args); break;
-            case "threat": player.ThreatLevel.Numeric = float.Parse(args[0]); player.LastTargetEventTime = Time.time; break;
+            case "threat": player.ThreatLevel.Numeric = float.Parse(args[0]); break;
             case "wait": for (int i = Math.Max(1, (int)Math.Round(float.Parse(args[0]) / FrameTime)); i > 0; i--) Frame(); break;
             case "xp":
                 player.Progression.AddLevelExp(int.Parse(args[0]));
