@@ -78,7 +78,8 @@ public class HudTests
     {
         string output = Game.Play("startgame", "spawn 1000", "hit 2 15 creator=99", "hit 2 20", "threat 2", "wait 0.1", "screen");
         Assert.Equal(["1: 20"], Game.Hud(output));
-        output = Game.Play("startgame", "spawn 1000", "hit 2 20", "quitgame", "startgame", "screen");
-        Assert.Contains("Nothing on screen.", Game.LastScreen(output));
+        output = Game.Play("startgame", "spawn 1000", "hit 2 20", "quitgame", "startgame", "screen", "spawn 100", "hit 4 9", "wait 0.1", "screen");
+        Assert.Contains("Nothing on screen.", Game.LastScreen(output[..output.LastIndexOf("zombie 4")]));
+        Assert.Equal("1: 9", Game.Hud(output)[1]);
     }
 }

@@ -341,10 +341,15 @@ namespace UnityEngine
             objects.RemoveAll(go => go.destroyed);
         }
 
-        /// <summary>Leaving a world unloads its scene: every object not kept by DontDestroyOnLoad goes.</summary>
+        /// <summary>Leaving a world unloads its scene: every object goes unless it or an object above it was kept by DontDestroyOnLoad.</summary>
         internal static void UnloadScene()
         {
-            foreach (var go in objects) go.destroyed |= !go.persistent;
+            foreach (var go in objects)
+            {
+                var kept = false;
+                for (var t = go.transform; t != null && !kept; t = t.parent) kept = t.gameObject.persistent;
+                go.destroyed |= !kept;
+            }
             objects.RemoveAll(go => go.destroyed);
         }
     }
