@@ -79,7 +79,7 @@ public class ConsoleCommandTests
         Assert.DoesNotContain("[DN_LOG]", output);
         Assert.Contains("HUD at (400, -100) scale 1.00:", output);
         Assert.Equal("1: 30  = 10×1 + 20×1", Game.Hud(output)[2]);
-        Assert.Matches(@"number 10 colour \(1.00, 1.00, 1.00\) .* size 0.0206 FloatingDamageNumber", output);
+        Assert.Matches(@"number 10 colour \(1.00, 1.00, 1.00\) .* size 0.0206 .* FloatingDamageNumber", output);
         Assert.Contains("WispyDamageNumber", output);
     }
 

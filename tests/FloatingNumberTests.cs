@@ -70,6 +70,15 @@ public class FloatingNumberTests
     }
 
     [Fact]
+    public void ABowNumberHoldsNearerTheCameraThenSlidesBackToTheHit()
+    {
+        string output = Game.Play("startgame", "spawn 1000", "hit 2 15 item=gunBowT1WoodenBow", "wait 0.05", "screen");
+        Assert.Contains(" 3.80 m away ZoomingDamageNumber", Number(output, "15"));
+        output = Game.Play("startgame", "spawn 1000", "hit 2 15 item=gunBowT1WoodenBow", "wait 0.55", "screen");
+        Assert.Matches(@" 4\.\d\d m away ZoomingDamageNumber", Number(output, "15"));
+    }
+
+    [Fact]
     public void SizeGrowsWithDamageAndWithDistancePastFifteenMetres()
     {
         string output = Game.Play("startgame", "spawn 1000 5", "spawn 1000 15", "spawn 1000 40",

@@ -50,7 +50,7 @@ public class PauseMenuTests
         Assert.Equal("label lblFloatyScale: Current: 95%", Caption(output, "lblFloatyScale"));
         Assert.Contains("HUD at (375, -75) scale 1.05:", output);
         Assert.Equal(["2: 10", "1:"], Game.Hud(output)[1..]);
-        Assert.Matches(@"number 10 .* size 0.0196 FloatingDamageNumber\r?\nnumber 10 .* size 0.0196 FloatingDamageNumber", output);
+        Assert.Matches(@"number 10 .* size 0.0196 .* FloatingDamageNumber\r?\nnumber 10 .* size 0.0196 .* FloatingDamageNumber", output);
 
         Assert.Contains("2: 152 ☠", Game.Hud(Game.Play("startgame", "menu", "press btnModMasterOptions", "press btnDNShowTest", "screen")));
     }

@@ -500,10 +500,6 @@ public sealed class DamageController : MonoBehaviour
 
     void Update()
     {
-        // This early reset runs every frame, including when no game is running, before the frame
-        // check below.
-        _stackCountThisFrame = 0;
-        
         // --- PORTE LOGIQUE UNIFIÉE POUR LE NETTOYAGE ---
         // Si aucune partie n'est en cours, on réinitialise l'état une seule fois.
         if (GameManager.Instance?.World == null || !GameManager.Instance.gameStateManager.IsGameStarted())

@@ -27,7 +27,7 @@ public class ZoomingDamageNumber : MonoBehaviour {
         _endPosition = transform.position;
         // Reads the camera transform without the null check used in Update, so Start throws if no
         // primary player exists.
-        Vector3 directionToPlayer = (_endPosition - (_playerCameraTransform.position - Origin.position)).normalized;
+        Vector3 directionToPlayer = (_playerCameraTransform.position - _endPosition).normalized;
         _startPosition = _endPosition + (directionToPlayer * zoomDistance);
 
         transform.position = _startPosition;

@@ -237,7 +237,8 @@ public sealed class GameHost
             {
                 var c = go.GetComponent<Renderer>().material.color;
                 var animation = go.GetComponent<MonoBehaviour>()?.GetType().Name;
-                Console.WriteLine($"number {number.text} colour ({c.r:0.00}, {c.g:0.00}, {c.b:0.00}) alpha {number.color.a:0.00} size {number.characterSize:0.0000} {animation}");
+                var distance = (go.transform.position - player.cameraTransform.position).magnitude;
+                Console.WriteLine($"number {number.text} colour ({c.r:0.00}, {c.g:0.00}, {c.b:0.00}) alpha {number.color.a:0.00} size {number.characterSize:0.0000} {distance:0.00} m away {animation}");
                 any = true;
             }
         }
