@@ -36,7 +36,7 @@ public sealed class DamageController : MonoBehaviour
     private HudPresenter _hudPresenter;
     private DpsCalculator _dpsCalculator;
     private CorpseTracker _corpseTracker;
-    // <-- NOUVEAU : Gestionnaires modulaires ------------------------------
+    // --- Gestionnaires modulaires ---
     private DirectFireHandler _directFireHandler;
     private ProjectileExplosionHandler _projectileExplosionHandler;
     private MolotovHandler _molotovHandler;
@@ -60,7 +60,7 @@ public sealed class DamageController : MonoBehaviour
     /// </summary>
     private float CalculateCharacterSize(int damageAmount, float distanceToPlayer)
     {
-        // --- 1. Calcul de la taille de base en fonction des dégâts (comme avant) ---
+        // --- 1. Calcul de la taille de base en fonction des dégâts ---
         
         // 1. Clamper les dégâts dans notre plage utile
         float clampedDamage = Mathf.Clamp(damageAmount, 5f, 500f);
@@ -78,7 +78,7 @@ public sealed class DamageController : MonoBehaviour
         // 4. Appliquer le multiplicateur à la taille de base
         float baseSize = 0.04f * exponentialScale;
 
-        // --- 2. NOUVEAU : Calcul de la taille supplémentaire en fonction de la distance ---
+        // --- 2. Calcul de la taille supplémentaire en fonction de la distance ---
     
         float distanceMultiplier = 1f; 
     
@@ -274,7 +274,6 @@ public sealed class DamageController : MonoBehaviour
             Material material = renderer.material;
             material.renderQueue = 3000;
      
-            // --- MODIFICATION : On change la couleur de la base ---
             material.color = isHeadshot ? new Color(1f, 0.8f, 0.2f) : new Color(1f, 0.2f, 0f); // Or vif ou Orange/rouge
          
         }
@@ -288,7 +287,7 @@ public sealed class DamageController : MonoBehaviour
         // La logique de couleur est simplifiée car on se base sur isHeadshot
         Color numberColor = isHeadshot ? Color.yellow : Color.white;
     
-        GameObject damageNumberObject = new GameObject($"ZoomingDamageNumber_{damageAmount}"); // Nom mis à jour pour plus de clarté
+        GameObject damageNumberObject = new GameObject($"ZoomingDamageNumber_{damageAmount}");
         damageNumberObject.layer = 2;
         damageNumberObject.transform.position = worldPosition - Origin.position;
 
@@ -342,7 +341,7 @@ public sealed class DamageController : MonoBehaviour
     }
     #endregion
 
-    #region Initialization (Corrected & Robust)
+    #region Initialization
     /// <summary>
     /// Creates a single persistent controller. The guard makes repeat calls no-ops, and
     /// DontDestroyOnLoad keeps it alive across scene loads.
@@ -358,7 +357,7 @@ public sealed class DamageController : MonoBehaviour
     }
     #endregion
 
-    #region Public API (Corrected Logic Gate)
+    #region Public API
     /// <summary>
     /// Pushes one damage event to the HUD logic. It is dropped outside a started game, and it is
     /// dropped with an error if Initialize has not run yet.
@@ -367,7 +366,7 @@ public sealed class DamageController : MonoBehaviour
         DamageSource src, int dD, bool kill, bool crit, bool wasCorpse,
         int pDmg, int hBef, EntityAlive vic)
     {
-        // The logic gate now ONLY checks if a game is loaded and running.
+        // The gate only checks that a game is loaded and running.
         if (GameManager.Instance?.World == null || !GameManager.Instance.gameStateManager.IsGameStarted())
             return;
 
@@ -412,7 +411,7 @@ public sealed class DamageController : MonoBehaviour
         
         long totalTestDamage = 0;
 
-        // --- 1. Simuler un tir de snipe (Ancien MAJOR HIT / MAIN BANGER) ---
+        // --- 1. Simuler un tir de snipe ---
         var sniperTargets = new Dictionary<int, int> { {152, 1} };
         var sniperKills = new HashSet<int> { 152 };
         _inst._directFireHandler.PushToHistory(sniperTargets, 0, sniperKills, 0, 1); 
@@ -463,7 +462,7 @@ public sealed class DamageController : MonoBehaviour
     }
     #endregion
 
-    #region MonoBehaviour (Corrected Logic Gate)
+    #region MonoBehaviour
     void Awake()
     {
         // Awake sets the instance itself, so a controller added without Initialize still becomes
@@ -478,7 +477,7 @@ public sealed class DamageController : MonoBehaviour
         _dpsCalculator = new DpsCalculator();
         _corpseTracker = new CorpseTracker();
 
-        // <-- GESTION DES GESTIONNAIRES ----------------------
+        // --- Gestion des gestionnaires ---
         _directFireHandler = new DirectFireHandler();
         _molotovHandler = new MolotovHandler();
         // The explosion handler receives the direct-fire and molotov handlers, so those two must
@@ -511,7 +510,7 @@ public sealed class DamageController : MonoBehaviour
         
         // --- LOGIQUE DE TICK (UNIQUEMENT SI UNE PARTIE EST EN COURS) ---
         
-        // --- NOUVELLE LOGIQUE DE RESET PAR FRAME ---
+        // --- LOGIQUE DE RESET PAR FRAME ---
         if (Time.frameCount != _lastFrameNumber)
         {
             _stackCountThisFrame = 0; // Le compteur d'empilement vertical
@@ -538,7 +537,7 @@ public sealed class DamageController : MonoBehaviour
     }
     #endregion
 
-    #region Internal Logic (Refactored & Corrected)
+    #region Internal Logic
     private void Register(
         DamageSource src, int dD, bool kill, bool crit, bool wasCorpse,
         int pDmg, int hBef, EntityAlive vic)
@@ -689,7 +688,7 @@ public sealed class DamageController : MonoBehaviour
             return;
         }
 
-        // Nouvelle logique de détection de combat
+        // Détection de combat
         var isNowInCombat = primaryPlayer.ThreatLevel.Numeric > 0f && primaryPlayer.LastTargetEventTime > 0f &&
                             (Time.time - primaryPlayer.LastTargetEventTime < 10f);
 

@@ -56,7 +56,7 @@ internal static class Hook_DamageEntity
     {
         try
         {
-            // --- 1. CORRECTION FINALE DU CALCUL DES DÉGÂTS FATAUX ---
+            // --- 1. CALCUL DES DÉGÂTS FATAUX ---
             bool becameDead = __state.WasAlive && __instance.IsDead();
             // On a killing hit the displayed amount is the health before the hit, not the raw
             // result: 80 damage on a 25 HP zombie shows 25.
@@ -64,7 +64,7 @@ internal static class Hook_DamageEntity
 
             var controller = DamageController.GetController();
 
-            // --- LOGIQUE D'AFFICHAGE FLOTTANT (Inchangée) ---
+            // --- 2. LOGIQUE D'AFFICHAGE FLOTTANT ---
             if (damageAmount > 0 && __instance is EntityZombie && controller != null && __state.WasAlive)
             {
                 var player = GameManager.Instance.World?.GetPrimaryPlayer();
@@ -163,7 +163,7 @@ internal static class Hook_DamageEntity
                     }
             }
 
-            // --- 3. GESTION DE LA LOGIQUE HUD (CORRIGÉE POUR LA LOCALISATION) ---
+            // --- 3. GESTION DE LA LOGIQUE HUD ---
             if (__instance is EntityPlayer && damageAmount > 0)
             {
                 // C'est un dégât reçu, pas un coup porté. On ignore pour le HUD.
