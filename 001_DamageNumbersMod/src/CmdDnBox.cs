@@ -36,12 +36,11 @@ public class CmdDnBox : IConsoleCommand
 
         if (_params.Count == 1 && _params[0].ToLower() == "reset")
         {
-            // The default anchored position, 400 by -100, is written both to the live transform
-            // and to the stored settings.
-            Vector2 defaultPos = new Vector2(400f, -100f);
-            rectTransform.anchoredPosition = defaultPos;
-            DNSettings.HudPosX = 400f;
-            DNSettings.HudPosY = -100f;
+            // The default anchored position is written both to the live transform and to the
+            // stored settings.
+            rectTransform.anchoredPosition = new Vector2(DamageNumbersConfig.DefaultHudPositionX, DamageNumbersConfig.DefaultHudPositionY);
+            DNSettings.HudPosX = DamageNumbersConfig.DefaultHudPositionX;
+            DNSettings.HudPosY = DamageNumbersConfig.DefaultHudPositionY;
             SdtdConsole.Instance.Output("[DamageNumbers] HUD position reset.");
         }
         else if (_params.Count == 2 &&
@@ -51,8 +50,8 @@ public class CmdDnBox : IConsoleCommand
             // Only the live transform moves; the stored position is set to the default values, so
             // the custom spot is not what gets saved.
             rectTransform.anchoredPosition = new Vector2(x, y);
-            DNSettings.HudPosX = 400f; // Keep defaults locked
-            DNSettings.HudPosY = -100f;
+            DNSettings.HudPosX = DamageNumbersConfig.DefaultHudPositionX; // Keep defaults locked
+            DNSettings.HudPosY = DamageNumbersConfig.DefaultHudPositionY;
             SdtdConsole.Instance.Output($"[DamageNumbers] HUD position moved to ({x},{y}).");
         }
         else

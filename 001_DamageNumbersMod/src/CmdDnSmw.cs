@@ -26,7 +26,7 @@ public class CmdDnsmw : IConsoleCommand
             // With no arguments it only reports the current and default values and changes
             // nothing.
             SdtdConsole.Instance.Output($"Current UniversalMergeWindow: {DamageController.UniversalMergeWindow:F3}s. " +
-                                      $"Default: {1.5f:F3}s.");
+                                      $"Default: {DamageNumbersConfig.DefaultUniversalMergeWindow:F3}s.");
             return;
         }
 
@@ -34,9 +34,9 @@ public class CmdDnsmw : IConsoleCommand
         if (param == "reset")
         {
             // The live controller value and the stored setting are both written so they stay
-            // equal; 1.5 s is the default and appears in three places in this file.
-            DamageController.UniversalMergeWindow = 1.5f;
-            DNSettings.MergeWindow = 1.5f;
+            // equal.
+            DamageController.UniversalMergeWindow = DamageNumbersConfig.DefaultUniversalMergeWindow;
+            DNSettings.MergeWindow = DamageNumbersConfig.DefaultUniversalMergeWindow;
             SdtdConsole.Instance.Output($"[DamageNumbers] UniversalMergeWindow reset to default: {DamageController.UniversalMergeWindow:F3}s.");
         }
         else if (float.TryParse(_params[0], NumberStyles.Any, CultureInfo.InvariantCulture, out float newTime))

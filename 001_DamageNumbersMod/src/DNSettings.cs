@@ -11,7 +11,7 @@ internal static class DNSettings
     {
         // Each setter writes to disk at once through PlayerPrefs.Save, so avoid setting these
         // every frame; getters fall back to the literal default when the key is absent.
-        get => PlayerPrefs.GetFloat("DN_HudPosX", 400f);
+        get => PlayerPrefs.GetFloat("DN_HudPosX", DamageNumbersConfig.DefaultHudPositionX);
         set { PlayerPrefs.SetFloat("DN_HudPosX", value); PlayerPrefs.Save(); }
     }
 
@@ -21,16 +21,16 @@ internal static class DNSettings
     /// </summary>
     public static float HudPosY
     {
-        get => PlayerPrefs.GetFloat("DN_HudPosY", -100f);
+        get => PlayerPrefs.GetFloat("DN_HudPosY", DamageNumbersConfig.DefaultHudPositionY);
         set { PlayerPrefs.SetFloat("DN_HudPosY", value); PlayerPrefs.Save(); }
     }
 
     /// <summary>
-    /// Seconds; also restored to 1.5 by ResetAll, so both defaults must change together.
+    /// Seconds; ResetAll restores the same default.
     /// </summary>
     public static float MergeWindow
     {
-        get => PlayerPrefs.GetFloat("DN_MergeWindow", 1.5f);
+        get => PlayerPrefs.GetFloat("DN_MergeWindow", DamageNumbersConfig.DefaultUniversalMergeWindow);
         set { PlayerPrefs.SetFloat("DN_MergeWindow", value); PlayerPrefs.Save(); }
     }
 
@@ -125,9 +125,9 @@ internal static class DNSettings
     /// <summary>Restores all settings to factory defaults.</summary>
     public static void ResetAll()
     {
-        PlayerPrefs.SetFloat("DN_HudPosX", 400f);
-        PlayerPrefs.SetFloat("DN_HudPosY", -100f);
-        PlayerPrefs.SetFloat("DN_MergeWindow", 1.5f);
+        PlayerPrefs.SetFloat("DN_HudPosX", DamageNumbersConfig.DefaultHudPositionX);
+        PlayerPrefs.SetFloat("DN_HudPosY", DamageNumbersConfig.DefaultHudPositionY);
+        PlayerPrefs.SetFloat("DN_MergeWindow", DamageNumbersConfig.DefaultUniversalMergeWindow);
         PlayerPrefs.SetFloat("DN_HudScale", 1.0f);
         PlayerPrefs.SetFloat("DN_FloatyScale", 1.0f);
         PlayerPrefs.SetInt("DN_ShowDefault", 1);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static XMLData.Item;
+using static DamageNumbersConfig;
 
 /// <summary>
 /// Aggregates projectile/explosive damage across multiple hits, typically from a single player action (e.g., one rocket or one grenade).
@@ -49,7 +50,7 @@ public class ProjectileExplosionHandler : IDamageEventHandler
         {
             // Hits join an event only for the same owner and item and within 0.25 seconds of its
             // last hit, so one rocket or grenade burst forms a single event.
-            if (evt.OwnerId == ownerId && evt.DefiningItemId == attackingItemId && now - evt.LastHitTime < 0.25f)
+            if (evt.OwnerId == ownerId && evt.DefiningItemId == attackingItemId && now - evt.LastHitTime < ProjectileEventMergeWindow)
             {
                 ActiveEvent = evt;
                 break;
@@ -82,7 +83,7 @@ public class ProjectileExplosionHandler : IDamageEventHandler
         for (int i = _activeEvents.Count - 1; i >= 0; i--)
         {
             PlayerProjectileEventData evt = _activeEvents[i];
-            if (Time.time - evt.LastHitTime > 0.25f)
+            if (Time.time - evt.LastHitTime > ProjectileEventMergeWindow)
             {
                 _activeEvents.RemoveAt(i);
                 if (ReferenceEquals(ActiveEvent, evt))
@@ -283,7 +284,7 @@ public class DpsCalculator
     {
         // Entries leave the queue only after they are older than 30 seconds; this needs calling
         // each frame or the window grows.
-        while (_damageQueue.Count > 0 && Time.time - _damageQueue.Peek().timestamp > 30f)
+        while (_damageQueue.Count > 0 && Time.time - _damageQueue.Peek().timestamp > DpsMaxHistoryWindow)
             _damageQueue.Dequeue();
     }
 
@@ -296,7 +297,7 @@ public class DpsCalculator
     /// Checks if the last hit was within the time window.
     /// This determines if DPS should be displayed.
     /// </summary>
-    public bool HasDpsToShow() => (Time.time - LastDpsHitTime < 30f);
+    public bool HasDpsToShow() => (Time.time - LastDpsHitTime < HideDpsAfter);
 
     /// <summary>
     /// Gets the current Damage Per Second (DPS) and the duration used for the calculation.
@@ -311,7 +312,7 @@ public class DpsCalculator
         duration = Mathf.Max(0f, duration); // Ensure duration is not negative
         // Spans under one second are stretched to one, e.g. 120 damage within 0.4 s reads 120 DPS,
         // not 300.
-        float divisorDuration = Mathf.Max(1f, duration); // Use at least 1 second for division
+        float divisorDuration = Mathf.Max(DpsMinCalcWindow, duration); // Use at least 1 second for division
 
         float sumDamage = 0f;
         foreach (var entry in _damageQueue)
@@ -348,7 +349,7 @@ public class CorpseTracker
         // An entry older than 120 seconds counts as no corpse even if Purge has not removed it
         // yet.
         return _deadEntityIds.TryGetValue(entityId, out float deathTime) &&
-               (Time.time - deathTime < 120f); // 120-second window for corpse recognition
+               (Time.time - deathTime < PurgeDeadEntityIdAfter); // 120-second window for corpse recognition
     }
 
     /// <summary>
@@ -380,7 +381,7 @@ public class CorpseTracker
         List<int> keysToRemove = [];
         foreach (var entry in _deadEntityIds)
         {
-            if (Time.time - entry.Value > 120f) // 120-second retention window
+            if (Time.time - entry.Value > PurgeDeadEntityIdAfter) // 120-second retention window
             {
                 keysToRemove.Add(entry.Key);
             }
@@ -612,7 +613,7 @@ public class HudPresenter
 
         List<string> parts = [];
         if (DisplaySettings.ShowDpsLabel) parts.Add($"DPS:");
-        if (DisplaySettings.ShowDpsValue) parts.Add($"<color=#FFFF00><size=28>{dps:0}</size></color>");
+        if (DisplaySettings.ShowDpsValue) parts.Add($"<color={ColorBig}><size={FSizeBig}>{dps:0}</size></color>");
         // The "/" separator is added only when at least label and value already precede the time
         // span.
         if (DisplaySettings.ShowDpsTimeSpan && parts.Count > 1) parts.Add($"/");
@@ -636,7 +637,7 @@ public class HudPresenter
         // The total is each damage value times its hit count, summed in long so large buckets
         // cannot overflow int (e.g. {10:3, 25:2} gives 80).
         foreach (var kvp in bkt) totalSum += (long)kvp.Key * kvp.Value;
-        if (sTotal) parts.Add($"<color=#FFFF00><size=28>{totalSum}</size></color>");
+        if (sTotal) parts.Add($"<color={ColorBig}><size={FSizeBig}>{totalSum}</size></color>");
 
         // Same rule as in ComposeHit: a single hit (one value, count 1) gets no breakdown since it
         // would repeat the total.
@@ -654,8 +655,8 @@ public class HudPresenter
         if (sKill && killDmg != -1)
         {
             string kS = (overkill > 0)
-                ? $" <color=#00E5FF><size=22>^</size></color><color=#FFFF00><size=22>☠</size></color> <color=#B0B0B0><size=14>{overkill}</size></color>"
-                : $" <color=#FFFF00><size=22>☠</size></color>";
+                ? $" <color={ColorSmall}><size={FSizeMedium}>^</size></color><color={ColorBig}><size={FSizeMedium}>☠</size></color> <color={ColorOverkill}><size={FSizeOverkill}>{overkill}</size></color>"
+                : $" <color={ColorBig}><size={FSizeMedium}>☠</size></color>";
             parts.Add(kS);
         }
         return string.Join(" ", parts);
@@ -683,9 +684,9 @@ public class HudPresenter
 
         string victimsStr = "";
         // A victim count of 1 or less shows nothing.
-        if (sVictims && victimCount > 1) victimsStr = $"<color=#DDDDDD>(Vx{victimCount})</color>"; // Only show if > 1 victim
+        if (sVictims && victimCount > 1) victimsStr = $"<color={ColorMedium}>(Vx{victimCount})</color>"; // Only show if > 1 victim
 
-        if (sTotal) parts.Add($"<color=#FFFF00><size=28>{totalSum}</size></color>");
+        if (sTotal) parts.Add($"<color={ColorBig}><size={FSizeBig}>{totalSum}</size></color>");
         if (sTotal && !string.IsNullOrEmpty(victimsStr)) parts.Add(victimsStr);
 
 
@@ -706,8 +707,8 @@ public class HudPresenter
         if (sKill && killDmgIndic != -1)
         {
             string killS = (overkill > 0)
-                ? $"<color=#00E5FF><size=22>^</size></color><color=#FFFF00><size=22>☠</size></color> <color=#B0B0B0><size=14>{overkill}</size></color>"
-                : $"<color=#FFFF00><size=22>☠</size></color>";
+                ? $"<color={ColorSmall}><size={FSizeMedium}>^</size></color><color={ColorBig}><size={FSizeMedium}>☠</size></color> <color={ColorOverkill}><size={FSizeOverkill}>{overkill}</size></color>"
+                : $"<color={ColorBig}><size={FSizeMedium}>☠</size></color>";
             parts.Add(killS);
         }
         return string.Join(" ", parts);
@@ -721,9 +722,9 @@ public class HudPresenter
 
         // The breakdown is capped at five groups; the closest pair of values is merged until five
         // remain.
-        if (dGroups.Count > 5)
+        if (dGroups.Count > MaxStandardBreakdownEntriesToShow)
         {
-            while (dGroups.Count > 5 && dGroups.Count > 1)
+            while (dGroups.Count > MaxStandardBreakdownEntriesToShow && dGroups.Count > 1)
             {
                 double minDmgDiff = double.MaxValue; int id1 = -1, id2 = -1;
                 for (int i = 0; i < dGroups.Count; i++)
@@ -769,11 +770,11 @@ public class HudPresenter
 
     private string FormatHitPart(int d, int c, HashSet<int> crts, bool appr)
     {
-        string aS = appr ? $"<color=#DDDDDD><size=22>≈</size></color>" : "";
+        string aS = appr ? $"<color={ColorMedium}><size={FSizeMedium}>{ApproxSymbol}</size></color>" : "";
         bool isCrit = crts != null && crts.Contains(d);
-        string dCol = isCrit ? "#FF6347" : "#DDDDDD";
-        string dSz = isCrit ? 28.ToString() : 22.ToString();
-        return $"{aS}<color={dCol}><size={dSz}>{d}</size></color>×<color=#00E5FF><size=16>{c}</size></color>";
+        string dCol = isCrit ? ColorCritical : ColorMedium;
+        int dSz = isCrit ? FSizeBig : FSizeMedium;
+        return $"{aS}<color={dCol}><size={dSz}>{d}</size></color>×<color={ColorSmall}><size={FSizeSmall}>{c}</size></color>";
     }
 
     private class DamageGroup

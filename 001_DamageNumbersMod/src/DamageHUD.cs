@@ -62,7 +62,7 @@ internal static class DamageHUD
         rect.anchorMin = new Vector2(0.5f, 1f);
         rect.pivot = new Vector2(0.5f, 1f);
         // Same values as the DNSettings position defaults; the saved position is not applied here.
-        rect.anchoredPosition = new Vector2(400f, -100f);
+        rect.anchoredPosition = new Vector2(DamageNumbersConfig.DefaultHudPositionX, DamageNumbersConfig.DefaultHudPositionY);
 
         var outline = goText.AddComponent<Outline>();
         outline.effectColor = new Color(0f, 0f, 0f, 1f);

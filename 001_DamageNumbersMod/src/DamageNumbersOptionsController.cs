@@ -299,17 +299,17 @@ public class DamageNumbersOptionsController : XUiController
         RectTransform root = DamageHUD.GetRectTransform();
         if (root != null)
         {
-            // The overlay goes back to (400, -100) in anchored units. This value is only applied
+            // The overlay goes back to its default anchored position. This value is only applied
             // to the transform and is not written to HudPosX or HudPosY here.
-            root.anchoredPosition = new Vector2(400, -100);
+            root.anchoredPosition = new Vector2(DamageNumbersConfig.DefaultHudPositionX, DamageNumbersConfig.DefaultHudPositionY);
             // ApplyScale is called only when the overlay exists. It picks up the HudScale that
             // ResetAll has just restored.
             DamageHUD.ApplyScale();
         }
 
-        // This 1.5 seconds must stay the same as the "(Default 1.5s)" text in RefreshUI's merge
-        // window label.
-        DamageController.UniversalMergeWindow = 1.5f;
+        // The default must stay the same as the "(Default 1.5s)" text in RefreshUI's merge window
+        // label.
+        DamageController.UniversalMergeWindow = DamageNumbersConfig.DefaultUniversalMergeWindow;
         // Logging is forced off here instead of flipped, so restoring defaults gives the same
         // result whatever the current state.
         DamageController.ToggleVerboseLogging(false);

@@ -27,13 +27,13 @@ public sealed class ModApi : IModApi
             ButtonText = "Verbose Logging", ConsoleCommand = "oblemex_dn_log [on|off]", Description = "Toggles detailed logs in the console for debugging.",
             GetStatusText = () => DamageController.VerboseLogging ? "ON" : "OFF", OnPress = (c) => DamageController.ToggleVerboseLogging()
         });
-        // The reset position is an anchored offset of 400 right and 100 down from the HUD's
-        // anchor; it does nothing if the HUD has no RectTransform yet.
+        // The reset position is the default anchored offset from the HUD's anchor; it does
+        // nothing if the HUD has no RectTransform yet.
         modControls.Controls.Add(new DamageNumbersMod.Shared.ModControl {
             ButtonText = "Reset HUD Position", ConsoleCommand = "oblemex_dn_box reset", Description = "Resets the damage display to its default location.",
             GetStatusText = () => "", OnPress = (c) => { 
                 var rt = DamageHUD.GetRectTransform();
-                if (rt != null) rt.anchoredPosition = new Vector2(400f, -100);
+                if (rt != null) rt.anchoredPosition = new Vector2(DamageNumbersConfig.DefaultHudPositionX, DamageNumbersConfig.DefaultHudPositionY);
             }
         });
         // This entry only shows the current window; pressing it changes nothing, so the value is

@@ -33,7 +33,7 @@ public class MolotovHandler : IDamageEventHandler
         float now = Time.time;
         // A new "run" begins if the bucket is empty, or if the run is old and ticks have paused.
         bool isNewRun = CurrentBucket.Count == 0 ||
-                        (now - _runStartTime > 20f && now - _lastTickTime > 2f);
+                        (now - _runStartTime > DamageNumbersConfig.MolotovRunWindow && now - _lastTickTime > DamageNumbersConfig.MolotovRunGap);
 
         if (isNewRun)
         {
@@ -58,7 +58,7 @@ public class MolotovHandler : IDamageEventHandler
         TimeSinceLastTick = Time.time - _lastTickTime;
 
         // Expire data if Molotov hasn't dealt damage in 30s
-        if (TimeSinceLastTick > 30f)
+        if (TimeSinceLastTick > DamageNumbersConfig.MolotovIndividualHideAfter)
         {
             // Expiry clears both runs; HasDataToDisplay then becomes false.
             if (CurrentBucket.Count > 0 || PreviousBucket.Count > 0)

@@ -58,7 +58,7 @@ public class RoboticTurretHandler : IDamageEventHandler
     {
         // Data is shown only within 15 s of the last hit, even though the bucket itself stays
         // until a new fight or a reset.
-        return Bucket != null && Bucket.Hits.Count > 0 && (Time.time - LastEventTime <= 15f);
+        return Bucket != null && Bucket.Hits.Count > 0 && (Time.time - LastEventTime <= DamageNumbersConfig.RoboticDamageLineHideAfter);
     }
 
     public class RoboticDamageBucket
