@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static XMLData.Item;
 using static DamageNumbersConfig;
 
 /// <summary>
@@ -30,7 +29,7 @@ public class ProjectileExplosionHandler : IDamageEventHandler
     public void HandleHit(int ownerId, int attackingItemId, int vicId, int dD, bool kill, bool crit, int pDmg, int hBef)
     {
         ItemClass itemClass = ItemClass.list[attackingItemId];
-        string itemName = ((ItemData)itemClass)?.Name;
+        string itemName = itemClass?.Name;
         DamageSource probeSource = new DamageSource(EnumDamageSource.External, EnumDamageTypes.None);
         probeSource.AttackingItem = itemClass != null ? new ItemValue(attackingItemId, false) : null;
 
