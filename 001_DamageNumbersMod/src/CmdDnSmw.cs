@@ -6,7 +6,7 @@ using UnityEngine;
 /// Console command that sets the merge window, in seconds, that DamageController uses for all
 /// weapons.
 /// </summary>
-public class CmdDnsmw : IConsoleCommand
+public class CmdDnSmw : IConsoleCommand
 {
     public string PrimaryCommand => "oblemex_dn_smw";
     public string[] GetCommands() => new string[] { "oblemex_dn_smw", "dnsmw" };

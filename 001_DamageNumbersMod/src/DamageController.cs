@@ -68,15 +68,14 @@ public sealed class DamageController : MonoBehaviour
         // 2. Normaliser les dégâts dans une plage de 0.0 (pour 5 dmg) à 1.0 (pour 500 dmg)
         float damageRatio = (clampedDamage - 5f) / 495f;
     
-        // 3. Interpoler exponentiellement la taille de base
+        // 3. Interpoler linéairement la taille de base
         float startScale = 0.5f;
         float maxScale = 2f;
-        // Lerp is linear, not exponential: 252 dmg gives a ratio of about 0.5 and a scale of about
-        // 1.25.
-        float exponentialScale = Mathf.Lerp(startScale, maxScale, damageRatio);
+        // 252 dmg gives a ratio of about 0.5 and a scale of about 1.25.
+        float damageScale = Mathf.Lerp(startScale, maxScale, damageRatio);
     
         // 4. Appliquer le multiplicateur à la taille de base
-        float baseSize = 0.04f * exponentialScale;
+        float baseSize = 0.04f * damageScale;
 
         // --- 2. Calcul de la taille supplémentaire en fonction de la distance ---
     

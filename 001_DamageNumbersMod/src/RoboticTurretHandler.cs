@@ -27,7 +27,7 @@ public class RoboticTurretHandler : IDamageEventHandler
         Bucket.LastHitTime = now;
         // Hits counts how many times each exact damage value landed, keyed by that value.
         Bucket.Hits[dD] = Bucket.Hits.TryGetValue(dD, out int count) ? count + 1 : 1;
-        Bucket.PotentialShieldDamageSum += pDmg;
+        Bucket.PotentialDamageSum += pDmg;
         if (crit) Bucket.CriticalHits.Add(dD);
 
         if (kill)
@@ -35,7 +35,7 @@ public class RoboticTurretHandler : IDamageEventHandler
             Bucket.KillDamageValue = dD;
             // Overkill is the summed potential damage minus the starting health, floored at 0; for
             // example 120 against 100 health gives 20.
-            Bucket.TotalAppliedOverkill = System.Math.Max(0, Bucket.PotentialShieldDamageSum - Bucket.HealthBeforeBucket);
+            Bucket.TotalAppliedOverkill = System.Math.Max(0, Bucket.PotentialDamageSum - Bucket.HealthBeforeBucket);
         }
     }
 
@@ -65,7 +65,7 @@ public class RoboticTurretHandler : IDamageEventHandler
     {
         public float CreationTime, LastHitTime;
         public Dictionary<int, int> Hits = new Dictionary<int, int>();
-        public int KillDamageValue = -1, TotalAppliedOverkill = 0, HealthBeforeBucket = 0, PotentialShieldDamageSum = 0;
+        public int KillDamageValue = -1, TotalAppliedOverkill = 0, HealthBeforeBucket = 0, PotentialDamageSum = 0;
         public HashSet<int> CriticalHits = new HashSet<int>();
         public int AttackingItemId, VictimId;
 
